@@ -1,8 +1,5 @@
 using Assets.Scripts.Domain;
-using Assets.Scripts.Domain.Utils;
 using Assets.Scripts.MonoBehaviours;
-using Assets.Scripts.MonoBehaviours.Views;
-using DefaultNamespace;
 using System;
 using System.Collections.Generic;
 using System.Linq;

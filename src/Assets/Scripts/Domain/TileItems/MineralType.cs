@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Domain.TileItems
+{
+    public enum MineralType
+    {
+        Esther,
+        Athalie,
+        Andromaque,
+        Mithridate,
+    }
+}

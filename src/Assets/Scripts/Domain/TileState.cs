@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Domain
+{
+    public enum TileState
+    {
+        Default,
+        Hover,
+        Selected,
+    }
+}
