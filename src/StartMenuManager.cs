@@ -42,6 +42,6 @@ public class StartMenuManager : MonoBehaviour
 
     public void StartBtn()
     {
-
+        SceneNavigator.Instance.GoToGameScene();
     }
 }

@@ -86,9 +86,8 @@ namespace Assets.Scripts.Domain
             set
             {
                 maxWaterAmount = value;
-                // Raises the water callback rather than OnMaxWaterAmountChanged. Lowering the max
-                // does not trim the water already stored.
-                OnWaterAmountChanged?.Invoke(value, maxWaterAmount);
+                // Lowering the max does not trim the water already stored.
+                OnMaxWaterAmountChanged?.Invoke(value, maxWaterAmount);
             }
         }
 

@@ -251,6 +251,7 @@ namespace Assets.Scripts.MonoBehaviours
             HandleMining();
             HandleWaterReduction();
             HandleWaterPumping();
+            HandleRootProduction();
         }
         #endregion
 

@@ -20,7 +20,7 @@ namespace Assets.Scripts.MonoBehaviours
         [SerializeField] LeafSpawnWrapper leafWrapper;
         [Header("Water Wrappers"), Space]
         [SerializeField] WaterPointSpawnWrapper waterPointWrapper;
-        [SerializeField] WaterPointSpawnWrapper groundWaterWrapper;
+        [SerializeField] GroundWaterSpawnWrapper groundWaterWrapper;
 
         public Action<MineralItem> OnMineralSpawned { get; set; }
         public Action<WaterItem> OnWaterSpawned { get; set; }

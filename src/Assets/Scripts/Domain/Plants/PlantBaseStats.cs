@@ -52,12 +52,12 @@ namespace Assets.Scripts.Domain.Plants
         }
 
         /// <summary>
-        /// Null at or beyond the max level, so the top level's value is never returned here.
+        /// Null beyond the max level.
         /// </summary>
         public float? GetStatAtLevel(PlantStat stat, int level)
         {
             int currentLevel = GetCurrentStatLevel(stat);
-            if (IsLastLevelOrExceed(stat, level))
+            if (level > GetStatMaxLevel(stat))
             {
                 return null;
             }

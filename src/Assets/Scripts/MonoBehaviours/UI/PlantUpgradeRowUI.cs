@@ -60,11 +60,9 @@ namespace Assets.Scripts.MonoBehaviours.UI
             int mineralQuantity = gameContext.GetMineralQuantity(mineralType);
             int mineralSpendQuantity = gameContext.PlantBaseStats.PlantUpgradesStore.GetMineralsSpendQuantity(plantStat, mineralType);
             int mineralRequired = gameContext.PlantBaseStats.GetMineralRequired(plantStat, mineralType);
-            // The upper bound is the smaller of owned and required, minus what has already been
-            // spent; owning 5, needing 8 and having spent 3 caps the choice at 2.
-            int minimumMineralQuantity = Mathf.Min(mineralQuantity, mineralRequired);
-
-            minimumMineralQuantity -= mineralSpendQuantity;
+            // The upper bound is the smaller of owned and still required; owning 3, needing 8 and
+            // having spent 5 caps the choice at 3.
+            int minimumMineralQuantity = Mathf.Min(mineralQuantity, mineralRequired - mineralSpendQuantity);
 
             currentUpgradeAmount++;
             // Clamp holds the value at or below the cap; if the cap is below the current amount,
