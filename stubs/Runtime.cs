@@ -225,7 +225,7 @@ namespace UnityEngine
     /// <summary>Saved floats, kept in a small file so that a run reads what an earlier one saved.</summary>
     public static class PlayerPrefs
     {
-        private static string loadedFrom;
+        internal static string loadedFrom;
         private static Dictionary<string, float> values;
 
         public static string FilePath { get; set; } = Path.Combine(AppContext.BaseDirectory, "playerprefs.txt");
