@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Domain.TileItems;
@@ -53,8 +52,7 @@ public class JobTests
     [Fact]
     public void VolumeIsSavedSentToTheMixerInDecibelsAndReadBackInTheNextRun()
     {
-        var prefs = Path.GetTempFileName();
-        Play.Start(prefs: prefs);
+        Play.Start();
         Engine.Press("Options");
 
         Engine.Slide("SFXVolume", .1f);
@@ -63,7 +61,7 @@ public class JobTests
         Scenes.Mixer.GetFloat("SFXVolume", out var decibels);
         Assert.Equal(-20f, decibels, 3);
 
-        Play.Start(prefs: prefs);
+        Play.Start(keepPrefs: true);
         Scenes.Mixer.GetFloat("SFXVolume", out decibels);
         Assert.Equal(-20f, decibels, 3);
         Scenes.Mixer.GetFloat("MainVolume", out decibels);

@@ -18,13 +18,14 @@ static class Play
 {
     public static readonly List<string> Sounds = new List<string>();
 
-    public static void Start(int seed = 3, bool god = false, string prefs = null)
+    /// <summary>A new run; the volumes saved by the run before are kept only when asked.</summary>
+    public static void Start(int seed = 3, bool god = false, bool keepPrefs = false)
     {
         Engine.Reset();
         Engine.Output = null;
         Sounds.Clear();
         Engine.SoundStarted = clip => Sounds.Add(clip.name);
-        PlayerPrefs.FilePath = prefs ?? Path.GetTempFileName();
+        if (!keepPrefs) File.Delete(PlayerPrefs.FilePath);
         UnityEngine.Random.InitState(seed);
         Scenes.GodMode = god;
         Scenes.Start();
