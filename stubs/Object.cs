@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public override string ToString() => name;
-
         public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, null, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, null, null);
@@ -115,8 +113,6 @@ namespace UnityEngine
         internal bool Running => awoken && !destroyed && IsEnabled && gameObject.activeInHierarchy;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
 
         public T GetComponentInParent<T>()
         {

@@ -26,8 +26,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     public static class Input
@@ -147,7 +147,7 @@ namespace UnityEngine
     public static class Resources
     {
         /// <summary>The folder that holds the sprites, one PNG file each.</summary>
-        public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         private static readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
 
@@ -228,7 +228,7 @@ namespace UnityEngine
         internal static string loadedFrom;
         private static Dictionary<string, float> values;
 
-        public static string FilePath { get; set; } = Path.Combine(AppContext.BaseDirectory, "playerprefs.txt");
+        public static string FilePath { get; } = Path.Combine(AppContext.BaseDirectory, "playerprefs.txt");
 
         public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out var value) ? value : defaultValue;
 

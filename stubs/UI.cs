@@ -19,7 +19,10 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void Invoke() => listeners.ToArray().ForEach(l => l());
+        public void Invoke()
+        {
+            foreach (var listener in listeners.ToArray()) listener();
+        }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -28,12 +31,10 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
 
-        public void Invoke(T0 arg0) => listeners.ToArray().ForEach(l => l(arg0));
-    }
-
-    internal static class ArrayExtensions
-    {
-        public static void ForEach<T>(this T[] items, System.Action<T> action) => System.Array.ForEach(items, action);
+        public void Invoke(T0 arg0)
+        {
+            foreach (var listener in listeners.ToArray()) listener(arg0);
+        }
     }
 }
 
