@@ -212,7 +212,7 @@ public static class Scenes
         });
 
     /// <summary>The plantProgression asset, read from its data file.</summary>
-    private static PlantProgression Progression()
+    public static PlantProgression Progression()
     {
         var progression = ScriptableObject.CreateInstance<PlantProgression>();
         JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "PlantProgression.json")), progression);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Domain.TileItems;
@@ -11,10 +9,12 @@ using Xunit;
 /// <summary>The rules that the jobs rest on.</summary>
 public class RuleTests
 {
-    private static PlantProgression Progression(string json = null)
+    private static PlantProgression Progression() => Scenes.Progression();
+
+    private static PlantProgression Progression(string json)
     {
         var progression = ScriptableObject.CreateInstance<PlantProgression>();
-        JsonUtility.FromJsonOverwrite(json ?? File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "PlantProgression.json")), progression);
+        JsonUtility.FromJsonOverwrite(json, progression);
         return progression;
     }
 
