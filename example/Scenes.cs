@@ -146,6 +146,7 @@ public static class Scenes
             endGameScreen = endScreen, surfaceController,
         });
         Button("Restart", endScreen, gameController.OnRestartGame);
+        Button("Menu", endScreen, () => SceneNavigator.Instance.GoToMenuScene());
     }
 
     private static TileRenderer TilePrefab(GameObject particles)

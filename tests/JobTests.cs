@@ -239,6 +239,24 @@ public class JobTests
     }
 
     [Fact]
+    public void MenuOnTheEndScreenGoesBackToTheMenuFromWhichANewGameStarts()
+    {
+        Play.NewGame();
+        var systems = AudioManager.Instance.gameObject;
+        Engine.Run(95);
+
+        Engine.Press("Menu");
+        Engine.Step();
+        Assert.Equal("Menu", Engine.SceneName);
+        Assert.True(Play.Shown("Start") && !Play.Shown("Return"));
+        Assert.Same(systems, SceneNavigator.Instance.gameObject);
+
+        Engine.Press("Start");
+        Engine.Step();
+        Assert.Equal((9, 30), (Play.Context.RootNumber, Play.Context.WaterAmount));
+    }
+
+    [Fact]
     public void ARootIsProducedEveryTenSeconds()
     {
         Play.NewGame();
