@@ -65,7 +65,7 @@ public static class Program
         }
         foreach (var slider in Engine.All<Slider>().Where(s => s.gameObject.activeInHierarchy)) Console.WriteLine($"  slider {slider.name}: {slider.value:0.000}");
         foreach (var image in Engine.All<Image>().Where(i => i.gameObject.activeInHierarchy && i.sprite == null)) Console.WriteLine($"  {image.name} fill: {image.fillAmount:0.00}");
-        var mixer = string.Join(", ", new[] { "MainVolume", "MusicVolume", "SFXVolume" }.Select(c => Scenes.Mixer.GetFloat(c, out var db) ? $"{c} {db:0.0} dB" : null).Where(c => c != null));
+        var mixer = string.Join(", ", Scenes.VolumeChannels.Select(c => Scenes.Mixer.GetFloat(c, out var db) ? $"{c} {db:0.0} dB" : null).Where(c => c != null));
         if (mixer.Length > 0) Console.WriteLine($"  mixer: {mixer}");
 
         var gridRenderer = Engine.All<GridRenderer>().FirstOrDefault();

@@ -25,6 +25,9 @@ public static class Scenes
 
     public static AudioMixer Mixer { get; private set; }
 
+    /// <summary>The mixer's exposed volumes, one slider each in the options.</summary>
+    public static readonly string[] VolumeChannels = { "MainVolume", "MusicVolume", "SFXVolume" };
+
     /// <summary>Registers the Systems prefab and both scenes, runs the Bootstrapper and loads Menu.</summary>
     public static void Start()
     {
@@ -55,7 +58,7 @@ public static class Scenes
         Button("Options", start, menu.OptionPanel);
         Button("Credits", start, menu.CreditPanel);
         Button("Quit", start, () => SceneNavigator.Instance.Quit());
-        foreach (var channel in new[] { "MainVolume", "MusicVolume", "SFXVolume" })
+        foreach (var channel in VolumeChannels)
         {
             var slider = Make(channel, options);
             Add<VolumeSlider>(slider, new { volumeChanel = channel, volumeSlider = slider.AddComponent<Slider>() });

@@ -225,8 +225,7 @@ namespace UnityEngine
     /// <summary>Saved floats, kept in a small file so that a run reads what an earlier one saved.</summary>
     public static class PlayerPrefs
     {
-        internal static string loadedFrom;
-        private static Dictionary<string, float> values;
+        internal static Dictionary<string, float> values;
 
         public static string FilePath { get; } = Path.Combine(AppContext.BaseDirectory, "playerprefs.txt");
 
@@ -242,9 +241,8 @@ namespace UnityEngine
         {
             get
             {
-                if (loadedFrom != FilePath)
+                if (values == null)
                 {
-                    loadedFrom = FilePath;
                     values = File.Exists(FilePath)
                         ? File.ReadAllLines(FilePath).Select(l => l.Split('=')).ToDictionary(p => p[0], p => float.Parse(p[1], CultureInfo.InvariantCulture))
                         : new Dictionary<string, float>();
