@@ -146,6 +146,14 @@ public class JobTests
         Assert.Equal(TileState.Hover, Play.Tile(3, 3).TileState);
         Assert.Equal(0, Selection(12, 19).color.a);
         Assert.Equal(0, Selection(3, 3).color.a);
+
+        string released = "";
+        foreach (var (column, row) in new[] { (11, 19), (3, 3) })
+        {
+            Play.Grid.GetTileRendererFromPos(column, row).MouseUp += () => released += $"({column}, {row})";
+        }
+        Engine.Click();
+        Assert.Equal("(3, 3)", released);
     }
 
     [Fact]

@@ -40,6 +40,9 @@ public class RuleTests
         Assert.True(stats.IsLastLevel(PlantStat.MiningSpeed));
         Assert.Equal(20f, stats.GetStatAtLevel(PlantStat.MiningSpeed, 5));
         Assert.Null(stats.GetStatAtLevel(PlantStat.MiningSpeed, 6));
+
+        stats.PlantUpgradesStore.SpendMinerals(PlantStat.MiningSpeed, MineralType.Esther, 27);
+        Assert.Equal((5, 3, true), (stats.GetCurrentStatLevel(PlantStat.MiningSpeed), levelUps, stats.IsLastLevel(PlantStat.MiningSpeed)));
     }
 
     [Fact]

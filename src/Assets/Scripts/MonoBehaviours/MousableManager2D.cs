@@ -96,7 +96,7 @@ namespace Assets.Scripts.MonoBehaviours
             // Click Up
             foreach (var item in _mousables.Union(overObjets))
             {
-                if (Input.GetMouseButtonUp(0))
+                if (Input.GetMouseButtonUp(0) && item.IsMouseDown)
                 {
                     Log($"Mousable click released {item.name}");
                     item.MouseUp?.Invoke();

@@ -122,7 +122,7 @@ namespace Assets.Scripts.Domain.Plants
         /// <summary>
         /// Level is the first one whose own cost exceeds the total spent. Costs are per-level, not
         /// cumulative: with costs 10 and 30, spending 15 gives level 2, and spending 30 or more
-        /// gives max+1.
+        /// stays at the max level.
         /// </summary>
         private int CalculateLevel(PlantStat stat)
         {
@@ -142,7 +142,7 @@ namespace Assets.Scripts.Domain.Plants
                 }
             }
 
-            return maxLevel + 1;
+            return maxLevel;
         }
     }
 }
