@@ -161,15 +161,15 @@ namespace Assets.Scripts.MonoBehaviours
         {
             // The camera's half width in world units, from the aspect ratio times the orthographic
             // size.
-            var gridWidthOffset = Screen.width / (float)Screen.height * Camera.main.orthographicSize;
-            var gridWidth = gridRenderer.Width / 2f;
-            var leftLimit = gridWidth - gridWidthOffset;
-            var rightLimit = Camera.main.orthographicSize * 2;
-            var topLimit = gridWidthOffset - gridWidth;
+            var cameraHalfWidth = Screen.width / (float)Screen.height * Camera.main.orthographicSize;
+            var gridHalfWidth = gridRenderer.Width / 2f;
+            var maxX = gridHalfWidth - cameraHalfWidth;
+            var maxY = Camera.main.orthographicSize * 2;
+            var minX = cameraHalfWidth - gridHalfWidth;
             // Limits mix the camera half extents with the grid size, so the camera stays over the
             // grid.
-            var bottomLimit = Camera.main.orthographicSize * 2 - gridRenderer.Height;
-            movementController.SetLimits(leftLimit, rightLimit, topLimit, bottomLimit);
+            var minY = Camera.main.orthographicSize * 2 - gridRenderer.Height;
+            movementController.SetLimits(maxX, maxY, minX, minY);
         }
 
         private void InitializeSpawners()
