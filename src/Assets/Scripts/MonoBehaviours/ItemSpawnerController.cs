@@ -112,12 +112,12 @@ namespace Assets.Scripts.MonoBehaviours
             OnItemSpawned?.Invoke(spawnedTileItem);
 
             // An item gets the general event and also the typed event matching its class.
-            if (spawnedTileItem as MineralItem is var mineralItem && mineralItem != null)
+            if (spawnedTileItem is MineralItem mineralItem)
             {
                 OnMineralSpawned?.Invoke(mineralItem);
             }
 
-            if (spawnedTileItem as WaterItem is var waterItem && waterItem != null)
+            if (spawnedTileItem is WaterItem waterItem)
             {
                 OnWaterSpawned?.Invoke(waterItem);
             }
