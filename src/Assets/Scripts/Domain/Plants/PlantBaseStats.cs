@@ -56,7 +56,6 @@ namespace Assets.Scripts.Domain.Plants
         /// </summary>
         public float? GetStatAtLevel(PlantStat stat, int level)
         {
-            int currentLevel = GetCurrentStatLevel(stat);
             if (level > GetStatMaxLevel(stat))
             {
                 return null;

@@ -80,8 +80,6 @@ namespace Assets.Scripts.MonoBehaviours.UI
             rootResourcesUI.Setup("rootresource", context.RootNumber);
             context.OnRootNumberChanged += (int changedValue, int newQuantity) => rootResourcesUI.RefreshText(newQuantity);
 
-            float maxWaterAmount = context.PlantBaseStats.GetStat(PlantStat.WaterMaxLevel);
-
             waterResourceUI.Setup(context.WaterAmount, context.MaxWaterAmount);
             // The max is read again on each change so an upgraded water stat is reflected in the
             // bar.
