@@ -36,7 +36,7 @@ public class GridRenderer : MonoBehaviour
     {
         // Integer division of width centres the grid on x = 0. The top row sits at the camera's
         // top edge, so the grid hangs below it.
-        originPosition = new Vector2(-(int)(width / 2), -height + Camera.main.orthographicSize);
+        originPosition = new Vector2(-(width / 2), -height + Camera.main.orthographicSize);
         grid = new TileGrid(width, height, originPosition, CreateEarthTile, debugMode);
         grid.OnTileValueChanged += Grid_OnTileValueChanged;
     }
@@ -62,10 +62,10 @@ public class GridRenderer : MonoBehaviour
         // camera view down by height, and from -width/2 to +width/2.
         gridLimit.SetPath(0, new Vector2[]
         {
-            new Vector2(-(int) (width / 2), Camera.main.orthographicSize),
-            new Vector2((int) (width / 2), Camera.main.orthographicSize),
-            new Vector2((int) (width / 2), Camera.main.orthographicSize - height),
-            new Vector2(-(int) (width / 2), Camera.main.orthographicSize - height)
+            new Vector2(-(width / 2), Camera.main.orthographicSize),
+            new Vector2(width / 2, Camera.main.orthographicSize),
+            new Vector2(width / 2, Camera.main.orthographicSize - height),
+            new Vector2(-(width / 2), Camera.main.orthographicSize - height)
         });
         InitGameEnvironment();
     }
@@ -85,8 +85,8 @@ public class GridRenderer : MonoBehaviour
         EnableGrassRenderer();
         // Integer division drops the remainder, so for width 7 the root starts at column 3, the
         // middle column of 0..6.
-        int xaxis = (int)Math.Floor((decimal)width) / 2;
-        int yaxis = (int)height - 1;
+        int xaxis = width / 2;
+        int yaxis = height - 1;
         var tileZero = grid.GetTile(xaxis, yaxis);
         // Marking the top side as rooted lets the starting tile draw a root that comes in from the
         // surface above it.

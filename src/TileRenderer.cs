@@ -370,7 +370,7 @@ public class TileRenderer : MousableObject2D
     /// root_3_ for a corner, root_4_ for three, root_5_ for four. Flips and rotations orient it,
     /// e.g. Right alone rotates -90 degrees.
     /// </summary>
-    private TileRenderer.SpriteSettings GetSpriteSettings()
+    private SpriteSettings GetSpriteSettings()
     {
         SideType neighbours = Tile.RootedSides;
 

@@ -60,7 +60,7 @@ namespace Assets.Scripts.Utils
             var sprite = GetMineralSprite(spriteName);
             if (sprite == null)
             {
-                sprite = Resources.Load<Sprite>($"{TILE_ITEMS_FOLDER}\\{spriteName}");;
+                sprite = Resources.Load<Sprite>($"{TILE_ITEMS_FOLDER}\\{spriteName}");
             }
 
             if (sprite == null)
