@@ -138,10 +138,10 @@ namespace Assets.Scripts.Domain
         /// Flooring maps any point inside a cell to that cell; -0.5 relative to origin gives -1,
         /// which is out of range.
         /// </summary>
-        private void GetXY(Vector3 wordPos, out int x, out int y)
+        private void GetXY(Vector3 worldPos, out int x, out int y)
         {
-            x = Mathf.FloorToInt((wordPos - originPosition).x);
-            y = Mathf.FloorToInt((wordPos - originPosition).y);
+            x = Mathf.FloorToInt((worldPos - originPosition).x);
+            y = Mathf.FloorToInt((worldPos - originPosition).y);
         }
     }
 }

@@ -115,13 +115,13 @@ namespace Assets.Scripts.MonoBehaviours.UI
         /// </summary>
         private void UpgradeStat()
         {
-            foreach (PlantUpgradeRowUI rows in upgradeRowUIs)
+            foreach (PlantUpgradeRowUI row in upgradeRowUIs)
             {
-                int currentMineralAmount = rows.CurrentMineralAmount;
-                MineralType mineralType = rows.MineralType;
+                int currentMineralAmount = row.CurrentMineralAmount;
+                MineralType mineralType = row.MineralType;
                 if (gameContext.PlantBaseStats.PlantUpgradesStore.SpendMinerals(currentStat, mineralType, currentMineralAmount))
                 {
-                    rows.Reset();
+                    row.Reset();
                 }
             }
 
