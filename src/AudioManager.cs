@@ -65,9 +65,9 @@ public class AudioManager : Singleton<AudioManager>
         mixer.SetFloat(volumeChannelName, (Mathf.Log10(volume)) * soundMultiplier);
     }
 
-    private void SaveMixerVolume(string mainVolumeChannel, float volumeValue)
+    private void SaveMixerVolume(string volumeChannelName, float volumeValue)
     {
-        PlayerPrefs.SetFloat(mainVolumeChannel, volumeValue);
+        PlayerPrefs.SetFloat(volumeChannelName, volumeValue);
     }
 
     public float GetVolumeValue(string volumeChannel)

@@ -196,9 +196,9 @@ public class GridRenderer : MonoBehaviour
         return grid;
     }
 
-    private void InstantiateMenuForTile(TileRenderer tile)
+    private void InstantiateMenuForTile(TileRenderer tileRenderer)
     {
-        tileMenuManager = Instantiate(tileMenuManagerPrefab, tile.gameObject.transform);
+        tileMenuManager = Instantiate(tileMenuManagerPrefab, tileRenderer.gameObject.transform);
         // Hover events stop while the menu is shown, so highlight changes don't happen under it.
         gridState = GridRendererState.IgnoreTileHoverEvent;
     }

@@ -143,7 +143,7 @@ public class SurfaceController : MonoBehaviour
 
     private Sprite RandomSprite()
     {
-        var randomSprite = UnityEngine.Random.Range(0, cloudSpritesToSpawn.Length);
-        return cloudSpritesToSpawn[randomSprite];
+        var randomIndex = UnityEngine.Random.Range(0, cloudSpritesToSpawn.Length);
+        return cloudSpritesToSpawn[randomIndex];
     }
 }

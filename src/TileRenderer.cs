@@ -118,12 +118,12 @@ public class TileRenderer : MousableObject2D
     {
         if (Tile.Item is MineralItem mineralItem)
         {
-            mineralItem.OnPieceMined += (quantity) =>
+            mineralItem.OnPieceMined += (mineralType) =>
             {
                 BouncedRenderer();
             };
 
-            mineralItem.OnPieceMined += (quantity) =>
+            mineralItem.OnPieceMined += (mineralType) =>
             {
                 mineralSFX.PlaySFX();
             };

@@ -326,7 +326,7 @@ namespace Assets.Scripts.MonoBehaviours
 
         private void PumpWater()
         {
-            foreach (var water in waterInGrid.Where(tile => tile.IsRooted && !tile.IsEmpty))
+            foreach (var water in waterInGrid.Where(w => w.IsRooted && !w.IsEmpty))
             {
                 water.Pump();
                 OnWaterAbsorbed?.Invoke(gridRenderer, water);
